@@ -34,12 +34,11 @@ public class AppPipeServer : IDisposable
                 // Cancelled first so a pending wait ends and the finally block does not reopen the
                 // pipe.
                 cts.Cancel();
-                if (pipe != null)
-                {
-                    pipe.Close();
-                    pipe.Dispose();
-                    pipe = null;
-                }
+                // Closing wakes the pending wait, whose finally block may clear the field at once.
+                var p = pipe;
+                pipe = null;
+                p?.Close();
+                p?.Dispose();
                 cts.Dispose();
             }
             disposed = true;

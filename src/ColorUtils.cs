@@ -153,7 +153,7 @@ public class ColorUtils
     {
         t = Math.Clamp(t, 0f, 1f);
         var gradDesc = SysConsts.GradationDescriptions[type];
-        if (gradDesc.GradationColorType == GradationColorTypes.Gradation)
+        if (gradDesc.GradationColorType == GradationColorTypes.Linear)
         {
             if (gradDesc.Points.Length == 2)
             {

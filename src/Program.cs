@@ -71,7 +71,7 @@ namespace CyneRex.PetiteMonitor
                     try
                     {
                         // Notice the current instance if possible
-                        AppPipeServer.SendCommand(AppCommand.ShowWindow);
+                        AppPipeServer.SendCommand(AppCommand.RestoreFromTray);
                     }
                     catch (Exception)
                     {
@@ -483,7 +483,7 @@ namespace CyneRex.PetiteMonitor
                     try
                     {
                         // Try to kill main process
-                        AppPipeServer.SendCommand(AppCommand.Shutdown);
+                        AppPipeServer.SendCommand(AppCommand.Exit);
                         // Gives the running copy time to exit before its files are deleted.
                         System.Threading.Thread.Sleep(1000);
                     }

@@ -31,7 +31,7 @@ public class DeviceSetting
     {
         // The nickname comes from the profile, and the version is the current one for that
         // product; a product missing from CurrentSettingVersion throws here.
-        DeviceNickname = PetiteMonitorDevice.GenerateNickname(prof);
+        DeviceNickname = PetiteMonitorDevice.GenerateNickname(prof, null);
         Version = SysConsts.CurrentSettingVersion[prof.Product];
         IndicatorSettings = new GenericIndicatorSetting[count];
         // Each slot gets its own default indicator setting, so the array never holds nulls; a

@@ -51,3 +51,7 @@ public class DeviceDisconnectedEventArgs : EventArgs
 
     public PetiteMonitorDevice Device { get; private set; }
 }
+
+public delegate void DeviceConnectedEventHandler(DeviceConnectedEventArgs e);
+
+public delegate void DeviceDisconnectedEventHandler(DeviceDisconnectedEventArgs e);

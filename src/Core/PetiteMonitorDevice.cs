@@ -362,7 +362,7 @@ namespace CyneRex.PetiteMonitor.Core
             iface.InPipe.Read(buf);
             // Byte 0 is the status and the remaining 63 bytes are the payload. Status values other
             // than 0x01 and 0x00 are cast through unchanged.
-            return ((Response)buf[0], buf[1..]);
+            return ((Response)buf[0], buf.Skip(1).ToArray());
         }
         // The instance method version of ReadResponse
         protected (Response, byte[]) ReadResponse()
@@ -472,7 +472,7 @@ namespace CyneRex.PetiteMonitor.Core
             }
             // Returns all 62 bytes after the echoed index; the caller decides how many are
             // meaningful.
-            return ret[1..];
+            return ret.Skip(1).ToArray();
         }
 
         // device profile settings

@@ -196,7 +196,7 @@ public class HWMSensor : Sensor
 			this.Path = path;
 			// The leading segment before the first '/' is dropped, so "/ram/load/0" becomes
 			// ["ram","load","0"].
-			this.PathArray = path.Split('/')[1..];
+			this.PathArray = path.Split('/').Skip(1).ToArray();
 			this.Name = name;
 		}
 

@@ -56,7 +56,7 @@ public class IMESensor : Sensor
 		ImeWindowHandle = Win32.ImmGetDefaultIMEWnd(GuiInfo.hwndFocus);
 
 		// No IME window for the focused window leaves the previous mode unchanged.
-		if ( ImeWindowHandle == nint.Zero )
+		if ( ImeWindowHandle == IntPtr.Zero )
 		{
 			return;
 		}
@@ -65,14 +65,14 @@ public class IMESensor : Sensor
 		// the open status is asked.
 		Win32.SendMessage(ImeWindowHandle.Value, WM.IME_CONTROL, IMC.GETCONVERSIONMODE, IntPtr.Zero);
 
-		if ( Marshal.GetLastPInvokeError() != 0 )
+		if ( Marshal.GetLastWin32Error() != 0 )
 		{
 			return;
 		}
 
 		IsOpen = Win32.SendMessage(ImeWindowHandle.Value, WM.IME_CONTROL, IMC.GETOPENSTATUS, IntPtr.Zero) != 0;
 
-		if ( Marshal.GetLastPInvokeError() != 0 )
+		if ( Marshal.GetLastWin32Error() != 0 )
 		{
 			return;
 		}

@@ -208,8 +208,8 @@ public partial class ControlPanel : DeviceControlPanel
     g.DrawImage(bmpDeviceImage, rectangle);
 
     // Coordinate to frame coordinate conversion
-    var centerOfImage = (PointF)((SizeF)imageSize / 2);
-    var centerOfFrame = rectangle.Location + size / 2;
+    var centerOfImage = new PointF(imageSize.Width / 2f, imageSize.Height / 2f);
+    var centerOfFrame = rectangle.Location + new SizeF(size.Width / 2, size.Height / 2);
 
     // draw glow
     PointF[] coords = new PointF[OwnerDevice.NumIndicators];

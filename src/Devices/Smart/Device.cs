@@ -15,7 +15,7 @@ namespace CyneRex.PetiteMonitor.Devices.Smart
     {
         public override Type SettingClass => typeof(Setting);
         public override Type ControlPanelClass => typeof(ControlPanel);
-        public override Type DeviceDetailDialogClass => null;
+        public override Type DeviceDetailDialogClass => typeof(FormDetail);
         private static readonly ColorLEDSettings[] DefaultSettings =
         [
             new(null)
