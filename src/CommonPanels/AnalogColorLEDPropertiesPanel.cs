@@ -377,6 +377,7 @@ namespace CyneRex.PetiteMonitor.CommonPanels
             Controls.Add(dropdownListGradationType);
             Controls.Add(label1);
             Name = "AnalogColorLEDPropertiesPanel";
+            Size = new Size(295, 200);
             ResumeLayout(false);
             PerformLayout();
         }

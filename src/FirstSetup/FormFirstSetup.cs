@@ -48,9 +48,6 @@ namespace CyneRex.PetiteMonitor.FirstSetup
             formConfirmLast.BackClicked += Form_LastPageBackClicked; // 戻るイベント
             formConfirmLast.OKClicked += Form_LastPageOKClicked;
 
-            // 管理者権限確認から表示
-            formConfirmAdminMode.Show();
-
             // 最前面に移動する
             WinFormsHelper.BringToFront(this);
         }
