@@ -92,6 +92,9 @@ public partial class MainForm : Form
     // フォームのロード完了時
     private async void MainForm_Load(object sender, EventArgs e)
     {
+        // Mono raises Load again when ShowInTaskbar recreates the window handle.
+        this.Load -= MainForm_Load;
+
         // 常にウィンドウを表示するオプション無しで起動した場合は
         // フォームを一旦見えない状態にする
 

@@ -427,7 +427,34 @@ namespace CyneRex.PetiteMonitor
         private static bool IsDoubleInstance()
         {
             var myProcessName = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
-            return System.Diagnostics.Process.GetProcessesByName(myProcessName).Length > 1;
+            return System.Diagnostics.Process.GetProcessesByName(myProcessName).Length > 1 || IsDoubleInstanceUnderMono();
+        }
+
+        /// <summary>
+        /// Under Mono another copy's process is named after the runtime, so the runtime processes'
+        /// command lines (/proc) are searched for this program instead.
+        /// </summary>
+        private static bool IsDoubleInstanceUnderMono()
+        {
+            if (Type.GetType("Mono.Runtime") is null)
+            {
+                return false;
+            }
+            var myId = System.Diagnostics.Process.GetCurrentProcess().Id;
+            var myFileName = Path.GetFileName(Assembly.GetEntryAssembly()?.Location ?? "");
+            return System.Diagnostics.Process.GetProcesses().Any(p =>
+            {
+                try
+                {
+                    var args = File.ReadAllText($"/proc/{p.Id}/cmdline").Split('\0');
+                    return p.Id != myId && Path.GetFileName(args[0]).StartsWith("mono") && args.Skip(1).Any(a => Path.GetFileName(a) == myFileName);
+                }
+                catch (Exception)
+                {
+                    // The process has ended, or its command line can't be read.
+                    return false;
+                }
+            });
         }
 
         private static bool ShowInitialSetupDialog()
