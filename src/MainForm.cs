@@ -146,7 +146,8 @@ public partial class MainForm : Form
         NotifyIcon.Icon = Resources.AppIcon;
         NotifyIcon.Text = Resources.AppName;
         NotifyIcon.ContextMenuStrip = this.contextMenuStripNotifyIcon;
-        NotifyIcon.Click += NotifyIcon_Click;
+        // Mono raises Click without the mouse button; MouseClick carries it on Windows and Mono.
+        NotifyIcon.MouseClick += NotifyIcon_Click;
         NotifyIcon.Visible = true;
 
         // 起動後、フォームが前面に表示されるようにする
@@ -255,12 +256,15 @@ public partial class MainForm : Form
     // 画面を非表示にして、タスクバーからも削除する
     private void MinimizeToTray()
     {
+        // ShowInTaskbar recreates the handle. It comes first, while the window is still shown
+        // normally: Mono raises no VisibleChanged when a recreated or minimized window is hidden.
+        ShowInTaskbar = false;
+
         if (WindowState != FormWindowState.Minimized)
         {
             WindowState = FormWindowState.Minimized;
         }
 
-        ShowInTaskbar = false;
         Visible = false;
     }
 
@@ -273,6 +277,8 @@ public partial class MainForm : Form
             // while Visible turns true and the window is still Minimized, that handler would call
             // MinimizeToTray and hide the form again.
             RestoringFromNotifyIcon = true;
+            // Mono raises no VisibleChanged when a hidden form is shown while still Minimized.
+            WindowState = FormWindowState.Normal;
             Visible = true;
             ShowInTaskbar = true;
             WindowState = FormWindowState.Normal;

@@ -90,6 +90,8 @@ namespace CyneRex.PetiteMonitor
 
             if (Globals.CommandLineOptions.Init)
             {
+                // Mono's Reset restores only the values already loaded, so one is read first.
+                _ = Properties.Settings.Default.FirstRun;
                 Properties.Settings.Default.Reset();
                 Properties.Settings.Default.Save();
                 SettingsFileManager.DeleteSettingFile();

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Reflection;
 using CyneRex.PetiteMonitor;
 using CyneRex.PetiteMonitor.Core;
 using CyneRex.PetiteMonitor.Devices.Smart;
@@ -50,6 +51,30 @@ public class WindowsTests
         wizard.Shown += (s, e) => wizard.Close();
 
         Assert.Equal(DialogResult.Cancel, wizard.ShowDialog());
+    }
+
+    [Fact]
+    public void WindowOpenedFromTheTrayPreviewsTheDeviceUntilItGoesBackToTheTray()
+    {
+        using var usb = new UsbFolder();
+        using var globals = new GlobalsScope("--use-dummy-hwm");
+        var previewing = typeof(PetiteMonitorDevice).GetProperty("IsPreviewMode", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        bool Previewing() => Globals.Devices.Values.Any(d => (bool)previewing.GetValue(d)!);
+        usb.Plug("smart.dev", "1 0 1 0");
+        Wait.EnsureMainForm();
+        // Made on this thread, which the shared form may not be; started as the program starts
+        // without --show-window: hidden in the tray.
+        using var form = new MainForm();
+        form.Show();
+        Assert.True(Wait.Until(() => Globals.Devices.Count == 1));
+        Assert.False(Previewing());
+
+        // What a second copy asks for.
+        AppPipeServer.SendCommand(AppCommand.RestoreFromTray);
+        Assert.True(Wait.Until(Previewing));
+
+        form.Close();
+        Assert.True(Wait.Until(() => !form.Visible && !Previewing()));
     }
 
     [Fact]
