@@ -103,6 +103,13 @@ public partial class MainForm : Form
             this.Hide();
         }
 
+        // Mono raises the Minimized size events before it maps the window, so MainForm_SizeChanged
+        // never hides it; hide it again once it is shown. On Windows it is already hidden by then.
+        if (WindowState == FormWindowState.Minimized)
+        {
+            BeginInvoke(new Action(MinimizeToTray));
+        }
+
         // 設定ファイルから設定を復元
 
         if (!Globals.CommandLineOptions.Init)
