@@ -128,7 +128,7 @@ public class AppPipeServer : IDisposable
 
     #region Receive Commands
     /// <summary>
-    /// Throws while a pipe instance is open. The pipe grants full control to Everyone.
+    /// Throws while a pipe instance is open. Everyone may read and write the pipe, not change it.
     /// </summary>
     public void Start()
     {
@@ -139,7 +139,7 @@ public class AppPipeServer : IDisposable
         pipeSecurity.AddAccessRule(
             new PipeAccessRule(
                 "Everyone",
-                PipeAccessRights.FullControl,
+                PipeAccessRights.ReadWrite,
                 AccessControlType.Allow)
         );
 
@@ -197,16 +197,18 @@ public class AppPipeServer : IDisposable
         finally
         {
             // Clean up
-            if (pipe != null)
+            // A local, as Dispose may clear the field at the same time.
+            var p = pipe;
+            if (p != null)
             {
                 // Set to null first because Start throws while a pipe is still assigned.
-                pipe.Close();
-                pipe.Dispose();
+                p.Close();
+                p.Dispose();
                 pipe = null;
             }
 
-            // Retry if cts is not cancelled
-            if (!cts.Token.IsCancellationRequested)
+            // Retry if cts is not cancelled; the source itself, as Dispose may have disposed it.
+            if (!cts.IsCancellationRequested)
                 Start();
         }
     }

@@ -403,7 +403,7 @@ namespace CyneRex.PetiteMonitor
         }
 
         private static List<string> GetArgsToInherit(string[] args)
-            => args.Where(x => NoInheritFlags.Contains(x) == false).ToList();
+            => args.Where(x => NoInheritFlags.Contains(x.ToLower()) == false).ToList();
 
         #endregion
 

@@ -326,6 +326,10 @@ namespace CyneRex.PetiteMonitor
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                timer.Dispose();
+            }
             base.Dispose(disposing);
         }
 

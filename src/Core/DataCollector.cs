@@ -168,10 +168,11 @@ namespace CyneRex.PetiteMonitor.Core
                 s.Start();
             }
 
+            // The maps are built before the thread that reads them starts.
+            this.PrepareDataSourceMaps();
+
             threadDataCollector = new Thread(this.DataCollectorMain);
             threadDataCollector.Start();
-
-            this.PrepareDataSourceMaps();
         }
 
         /// <summary>
@@ -367,7 +368,15 @@ namespace CyneRex.PetiteMonitor.Core
                 catch (Exception)
                 {
                     // ignore any random errors that might occur
-                    Thread.Sleep(200);
+                    try
+                    {
+                        Thread.Sleep(200);
+                    }
+                    catch (ThreadInterruptedException)
+                    {
+                        // Dispose interrupted this pause.
+                        break;
+                    }
                 }
             }
             // thread exited

@@ -712,9 +712,9 @@ namespace CyneRex.PetiteMonitor.Core
                     // do something useful if the thread was not canceled
                     lock(lockSettings)
                     {
-                        // After any exception, error stays true for the life of this instance.
-                        // DeviceWorkerLoop is never called again, but the thread keeps running
-                        // until it is cancelled.
+                        // After any exception but a USB failure, error stays true for the life
+                        // of this instance. DeviceWorkerLoop is never called again, but the
+                        // thread keeps running until it is cancelled.
                         if(SettingLoaded && !error)
                         {
                             // Runs while holding lockSettings, so UpdateSettingSnapshot on the UI
@@ -734,6 +734,10 @@ namespace CyneRex.PetiteMonitor.Core
                 {
                     // Essentially the same as the cancel, but this exception occurs in blocking wait by Thread.Join or WaitHandle.WaitAny
                     break;
+                }
+                catch (USBException)
+                {
+                    // A USB failure such as a read timeout drops only this frame.
                 }
                 catch (Exception)
                 {

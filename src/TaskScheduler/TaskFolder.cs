@@ -48,8 +48,14 @@ namespace CyneRex.PetiteMonitor.TaskScheduler
             {
                 throw new InvalidOperationException("TaskFolder is not initialized");
             }
-            // Passes the definition's raw COM object. The result of the COM call is not used here.
-            taskFolder.RegisterTaskDefinition(path, definition.TaskDefinitionObject, createType, userId, password, logonType, sddl);
+            // Passes the definition's raw COM object. The registered task it returns is not used
+            // here, so it is released at once; a stand-in that is no COM object (Mono) throws.
+            var registeredTask = taskFolder.RegisterTaskDefinition(path, definition.TaskDefinitionObject, createType, userId, password, logonType, sddl);
+            try
+            {
+                Marshal.ReleaseComObject(registeredTask);
+            }
+            catch { }
         }
 
         public void DeleteTask(string Name, int flags)

@@ -16,10 +16,19 @@ namespace CyneRex.PetiteMonitor.TaskScheduler
         public TaskService()
         {
             scheduler = new TaskSchedulerClass();
-            // All-null arguments connect to the local machine as the current user.
-            scheduler.Connect(null, null, null, null);
-            // "\\" is a single backslash, the path of the root task folder.
-            rootFolder = new TaskFolder(scheduler.GetFolder("\\"));
+            try
+            {
+                // All-null arguments connect to the local machine as the current user.
+                scheduler.Connect(null, null, null, null);
+                // "\\" is a single backslash, the path of the root task folder.
+                rootFolder = new TaskFolder(scheduler.GetFolder("\\"));
+            }
+            catch
+            {
+                // No instance reaches the caller to dispose, so the scheduler is released here.
+                Dispose();
+                throw;
+            }
         }
 
         protected virtual void Dispose(bool disposing)

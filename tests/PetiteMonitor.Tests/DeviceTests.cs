@@ -67,6 +67,15 @@ public class DeviceTests
 
         // LED2 is the middle of the three reversed RGB triples.
         Assert.True(Wait.Until(() => ReadFrame(path + ".out").Skip(3).Take(3).SequenceEqual(new byte[] { 128, 0, 0 })));
+
+        // A passing USB failure, too short for the watcher (stopped here) to see, drops frames
+        // only; the worker sends again once the device answers.
+        Globals.DeviceWatcher.Dispose();
+        File.Move(path, path + ".away");
+        Thread.Sleep(500);
+        File.Delete(path + ".out");
+        File.Move(path + ".away", path);
+        Assert.True(Wait.Until(() => ReadFrame(path + ".out").Length > 0));
         panel.Dispose();
     }
 
@@ -76,8 +85,8 @@ public class DeviceTests
         {
             return File.ReadAllText(path).Trim().Split(' ').Select(h => Convert.ToByte(h, 16)).ToArray();
         }
-        // Not written yet, or caught halfway through a write.
-        catch (Exception e) when (e is IOException or FormatException)
+        // Not written yet, or caught empty or halfway through a write.
+        catch (Exception e) when (e is IOException or FormatException or ArgumentException)
         {
             return [];
         }

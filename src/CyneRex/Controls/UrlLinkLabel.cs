@@ -25,6 +25,6 @@ public class UrlLinkLabel : Label
         {
             UseShellExecute = true
         };
-        Process.Start(psInfo);
+        Process.Start(psInfo)?.Dispose();
     }
 }

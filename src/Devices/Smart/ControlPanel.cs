@@ -53,8 +53,8 @@ public partial class ControlPanel : DeviceControlPanel
     timer.Interval = 50;
     timer.Tick += Timer_Tick;
     // The timer is never started in the designer, so DrawDeviceImage does not run without an owner
-    // device.
-    if (!DesignMode)
+    // device. DesignMode is not set yet in a constructor.
+    if (System.ComponentModel.LicenseManager.UsageMode != System.ComponentModel.LicenseUsageMode.Designtime)
       timer.Start();
 
     SizeChanged += PetiteMonitor_Smart_Panel_SizeChanged;

@@ -81,6 +81,8 @@ namespace CyneRex.Utils.Collections
             if (IsReadOnly)
                 throw new InvalidOperationException("Read only");
 
+            // Reset first, so a duplicate key that throws below leaves no stale cache.
+            _cacheValues = null;
             foreach (var item in collection)
             {
                 // A duplicate key throws, and the pairs added before it stay in the collection.
@@ -90,7 +92,6 @@ namespace CyneRex.Utils.Collections
                 _dict[item.Key] = item.Value;
                 _keys.Add(item.Key);
             }
-            _cacheValues = null;
         }
 
         // 删除元素
