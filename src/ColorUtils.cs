@@ -94,7 +94,7 @@ public class ColorUtils
         return ColorFromTemperature((int)Math.Round(2000f + Math.Pow(t, 1.5f) * 13000f));
     }
 
-    public static Color ColorFromLinerGradation(float t, Color color1, Color color2)
+    public static Color ColorFromLinearGradation(float t, Color color1, Color color2)
     {
         t = Math.Clamp(t, 0, 1);
 
@@ -157,7 +157,7 @@ public class ColorUtils
         {
             if (gradDesc.Points.Length == 2)
             {
-                return ColorFromLinerGradation(t, gradDesc.Points[0].Color, gradDesc.Points[1].Color);
+                return ColorFromLinearGradation(t, gradDesc.Points[0].Color, gradDesc.Points[1].Color);
             }
             else if (gradDesc.Points.Length > 2)
             {
@@ -174,7 +174,7 @@ public class ColorUtils
                 float t0 = gradDesc.Points[i].Position;
                 float t1 = gradDesc.Points[i + 1].Position;
                 // A segment whose two positions are equal divides by zero here.
-                return ColorFromLinerGradation((t - t0) / (t1 - t0), gradDesc.Points[i].Color, gradDesc.Points[i + 1].Color);
+                return ColorFromLinearGradation((t - t0) / (t1 - t0), gradDesc.Points[i].Color, gradDesc.Points[i + 1].Color);
             }
             else
             {

@@ -751,13 +751,13 @@ public partial class MainForm : Form
         if (PageCount == 1)
         {
             // With a single panel, the panel is a direct child of the form, not of a tab page.
-            var myControllPanel = Controls.OfType<DeviceControlPanel>()
+            var myControlPanel = Controls.OfType<DeviceControlPanel>()
                 .FirstOrDefault(p => p.OwnerDevice?.USB_path == path);
 
-            if (myControllPanel is not null)
+            if (myControlPanel is not null)
             {
-                Controls.Remove(myControllPanel);
-                myControllPanel.Dispose();
+                Controls.Remove(myControlPanel);
+                myControlPanel.Dispose();
                 PageCount--;
             }
         }

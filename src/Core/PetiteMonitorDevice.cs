@@ -33,7 +33,7 @@ namespace CyneRex.PetiteMonitor.Core
 
         protected CancellationTokenSource ctsWorker = new CancellationTokenSource();
 
-        protected Thread threadWroker;
+        protected Thread threadWorker;
 
         // Create instance from device information
         protected PetiteMonitorDevice(DeviceProfile profile)
@@ -76,7 +76,7 @@ namespace CyneRex.PetiteMonitor.Core
             UpdateSettingSnapshot();
 
             // Created but not started; Connect starts it once the USB handles are attached.
-            threadWroker = new Thread(DeviceWorker);
+            threadWorker = new Thread(DeviceWorker);
 
         }
 
@@ -150,7 +150,7 @@ namespace CyneRex.PetiteMonitor.Core
                     }
                     // The worker starts only here, after the USB fields are set, so
                     // DeviceWorkerLoop never runs without an interface.
-                    device.threadWroker.Start();
+                    device.threadWorker.Start();
                     return device;
 
                 }
@@ -180,16 +180,16 @@ namespace CyneRex.PetiteMonitor.Core
                 if (disposing)
                 {
                     // dispose managed resources
-                    if (threadWroker.IsAlive)
+                    if (threadWorker.IsAlive)
                     {
                         // Cancel threadWorker
                         ctsWorker.Cancel();
                         // Interrupt wakes the worker from Thread.Sleep, so it exits through
                         // ThreadInterruptedException without waiting out the 100 ms sleep.
-                        threadWroker.Interrupt();
+                        threadWorker.Interrupt();
 
                         // wait for the thread stop
-                        while (threadWroker.IsAlive)
+                        while (threadWorker.IsAlive)
                         {
                             // Polls until the worker has left its loop, so the USB device below is
                             // not disposed while a loop pass may still use it.
@@ -432,7 +432,7 @@ namespace CyneRex.PetiteMonitor.Core
         }
 
         // set device parameter
-        protected void SetDeiveParam(DeviceParamIndex param, byte value)
+        protected void SetDeviceParam(DeviceParamIndex param, byte value)
         {
             this.SendCommand(Command.SET_PARAM, new byte[] { (byte)param, value });
             if (this.ReadResponse().Item1 != Response.SUCCESS)
@@ -440,7 +440,7 @@ namespace CyneRex.PetiteMonitor.Core
                 throw new InvalidOperationException("Failed to set device parameter");
             }
         }
-        protected void SetDeiveParam(DeviceParamIndex param, byte[] values)
+        protected void SetDeviceParam(DeviceParamIndex param, byte[] values)
         {
             this.SendCommand(Command.SET_PARAM, new byte[] { (byte)param }.Concat(values).ToArray());
             if (this.ReadResponse().Item1 != Response.SUCCESS)

@@ -217,9 +217,9 @@ public class HWMSensor : Sensor
 				{
 					int PatternNumber = int.Parse(pattern.PathArray[i][1..]);
 
-					int.TryParse(path.PathArray[i], out var PathNumner);
+					int.TryParse(path.PathArray[i], out var PathNumber);
 
-					if ( PathNumner < PatternNumber ) return false;
+					if ( PathNumber < PatternNumber ) return false;
 				}
 				else if ( pattern.PathArray[i] != path.PathArray[i] )
 				{

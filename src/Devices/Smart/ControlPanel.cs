@@ -23,7 +23,7 @@ public partial class ControlPanel : DeviceControlPanel
   /// <summary>
   /// Off buffer image
   /// </summary>
-  private Bitmap bmpBufffer;
+  private Bitmap bmpBuffer;
   /// <summary>
   /// Timer
   /// </summary>
@@ -45,8 +45,8 @@ public partial class ControlPanel : DeviceControlPanel
     bmpGlow = Resources.Glow;
 
     //Create buffer
-    bmpBufffer = new Bitmap(Width, Height, PixelFormat.Format32bppPArgb);
-    pictureBoxDeviceImage.Image = bmpBufffer;
+    bmpBuffer = new Bitmap(Width, Height, PixelFormat.Format32bppPArgb);
+    pictureBoxDeviceImage.Image = bmpBuffer;
 
     //Create and start timer
     timer = new System.Windows.Forms.Timer();
@@ -113,12 +113,12 @@ public partial class ControlPanel : DeviceControlPanel
 
     // The old buffer is disposed only after the picture box points at the new one, so it is never
     // shown after being freed.
-    var bmpTemp = bmpBufffer;
-    bmpBufffer = new Bitmap(Width, Height, PixelFormat.Format32bppPArgb);
+    var bmpTemp = bmpBuffer;
+    bmpBuffer = new Bitmap(Width, Height, PixelFormat.Format32bppPArgb);
 
     DrawDeviceImage();
 
-    pictureBoxDeviceImage.Image = bmpBufffer;
+    pictureBoxDeviceImage.Image = bmpBuffer;
     pictureBoxDeviceImage.Refresh();
     
     bmpTemp.Dispose();
@@ -131,7 +131,7 @@ public partial class ControlPanel : DeviceControlPanel
   {
     timer.Stop();
     timer.Dispose();
-    bmpBufffer.Dispose();
+    bmpBuffer.Dispose();
   }
 
   /// <summary>
@@ -180,7 +180,7 @@ public partial class ControlPanel : DeviceControlPanel
     if (OwnerDevice == null)
       throw new InvalidOperationException("OwnerDevice is not set");
 
-    using var g = Graphics.FromImage(bmpBufffer);
+    using var g = Graphics.FromImage(bmpBuffer);
     g.SmoothingMode = SmoothingMode.AntiAlias;
     g.InterpolationMode = InterpolationMode.NearestNeighbor;
     g.Clear(BackColor);
