@@ -433,7 +433,7 @@ public partial class MainForm : Form
         // 設定前の一覧
         var beforeAdmin = Settings.Default.AdminMode;
         var beforeAuto = Settings.Default.AutoStart;
-        var beforeLibre = Settings.Default.EnableUserSensor;
+        var beforeUserSensor = Settings.Default.EnableUserSensor;
 
         // 設定を表示
         using (var frm = new FormSetup())
@@ -526,7 +526,7 @@ public partial class MainForm : Form
 
         // A change to the user sensor setting needs a restart on its own, whatever the other
         // settings do.
-        if (beforeLibre != Settings.Default.EnableUserSensor)
+        if (beforeUserSensor != Settings.Default.EnableUserSensor)
         {
             restart = true;
         }

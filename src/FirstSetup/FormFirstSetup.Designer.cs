@@ -52,7 +52,7 @@ namespace CyneRex.PetiteMonitor.FirstSetup
             Name = "FormFirstSetup";
             StartPosition = FormStartPosition.CenterScreen;
             Text = "プチモニ初期設定";
-            Load += FormFirstRun_Load;
+            Load += FormFirstSetup_Load;
             ResumeLayout(false);
         }
         #endregion

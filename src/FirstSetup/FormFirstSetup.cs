@@ -52,7 +52,7 @@ namespace CyneRex.PetiteMonitor.FirstSetup
             WinFormsHelper.BringToFront(this);
         }
 
-        private void FormFirstRun_Load(object sender, EventArgs e)
+        private void FormFirstSetup_Load(object sender, EventArgs e)
         {
             ShowAdminModePage();
         }

@@ -260,11 +260,11 @@ public class HWMSensor : Sensor
 	/// </summary>
 	private IndicatorDataSource? FindDataSource(string path, string name)
 	{
-		var pattern = new SensorIdentifier(path, name);
+		var identifier = new SensorIdentifier(path, name);
 
 		foreach ( var item in DataSourceDictionary )
 		{
-			if ( item.Key.IsMatch(pattern) )
+			if ( item.Key.IsMatch(identifier) )
 			{
 				return item.Value;
 			}

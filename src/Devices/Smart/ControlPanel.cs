@@ -57,8 +57,8 @@ public partial class ControlPanel : DeviceControlPanel
     if (System.ComponentModel.LicenseManager.UsageMode != System.ComponentModel.LicenseUsageMode.Designtime)
       timer.Start();
 
-    SizeChanged += PetiteMonitor_Smart_Panel_SizeChanged;
-    Disposed += PetiteMonitor_Smart_Panel_Disposed;
+    SizeChanged += ControlPanel_SizeChanged;
+    Disposed += ControlPanel_Disposed;
   }
   /// <summary>
   /// Initialize
@@ -106,7 +106,7 @@ public partial class ControlPanel : DeviceControlPanel
   /// <summary>
   /// Size changed
   /// </summary>
-  private void PetiteMonitor_Smart_Panel_SizeChanged(object? sender, EventArgs e)
+  private void ControlPanel_SizeChanged(object? sender, EventArgs e)
   {
     if (Width <= 0 || Height <= 0)
       return;
@@ -127,7 +127,7 @@ public partial class ControlPanel : DeviceControlPanel
   /// <summary>
   /// Disposed
   /// </summary>
-  private void PetiteMonitor_Smart_Panel_Disposed(object? sender, EventArgs e)
+  private void ControlPanel_Disposed(object? sender, EventArgs e)
   {
     timer.Stop();
     timer.Dispose();

@@ -9,7 +9,7 @@ using CyneRex.PetiteMonitor.Core;
 
 namespace CyneRex.PetiteMonitor.Devices.Smart
 {
-    using NavigateInfo = ValueTuple<Color, float>;
+    using ColorAndLightness = ValueTuple<Color, float>;
 
     public class Device : PetiteMonitorDevice
     {
@@ -67,19 +67,19 @@ namespace CyneRex.PetiteMonitor.Devices.Smart
             {
                 return false;
             }
-            if (setting is not Setting setLRGB)
+            if (setting is not Setting smartSetting)
             {
                 return false;
             }
             // A saved file with a different indicator count is rejected as a whole instead of
             // being padded or trimmed.
-            if (setLRGB.IndicatorSettings.Length != NumIndicators)
+            if (smartSetting.IndicatorSettings.Length != NumIndicators)
             {
                 return false;
             }
             for (var i = 0; i < NumIndicators; i++)
             {
-                if (setLRGB.IndicatorSettings[i] is not ColorLEDSettings st)
+                if (smartSetting.IndicatorSettings[i] is not ColorLEDSettings st)
                 {
                     return false;
                 }
@@ -89,7 +89,7 @@ namespace CyneRex.PetiteMonitor.Devices.Smart
                 }
             }
             // SmoothingSpeed is valid only from 0 to 4 inclusive.
-            if (setLRGB.SmoothingSpeed < 0 || setLRGB.SmoothingSpeed > 4)
+            if (smartSetting.SmoothingSpeed < 0 || smartSetting.SmoothingSpeed > 4)
             {
                 return false;
             }
@@ -185,7 +185,7 @@ namespace CyneRex.PetiteMonitor.Devices.Smart
         #region "LED output calculation functions"
 
         public override Type[] IndicatorDataObjectTypes => _IndicatorDataObjectTypes;
-        private static readonly Type[] _IndicatorDataObjectTypes = [typeof(NavigateInfo), typeof(NavigateInfo), typeof(NavigateInfo)];
+        private static readonly Type[] _IndicatorDataObjectTypes = [typeof(ColorAndLightness), typeof(ColorAndLightness), typeof(ColorAndLightness)];
 
         public override object GetIndicatorOutput(int index, IndicatorDataSource source, IndicatorDataTypes datatype, GenericProperty property)
         {
