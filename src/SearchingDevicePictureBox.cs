@@ -144,24 +144,24 @@ namespace CyneRex.PetiteMonitor
             // The loupe is scaled to 85% of the control height and the icon to 25%. For example, a
             // 400 px tall control with a 200 px icon bitmap gives a factor of 0.5 and a 100 px
             // icon.
-            float pratioi = ((float)this.Height / (float)this.bmpLoupe.Height) * 0.85f;
-            float pratiocomm = ((float)this.Height / (float)this.bmpIcon.Height) * 0.25f;
+            float loupeScale = ((float)this.Height / this.bmpLoupe.Height) * 0.85f;
+            float iconScale = ((float)this.Height / this.bmpIcon.Height) * 0.25f;
 
             double tick = System.Environment.TickCount / 1000.0;
             // The loupe moves off the centre by a quarter of the size times sin t + 0.3 cos 2.5t
             // (x) and cos t + 0.3 sin 2.5t (y). It therefore stays within 0.175 to 0.825 of each
             // side. Subtracting 163 scaled pixels puts bitmap pixel (163,163) on that path point.
             Point ploupe = new Point(
-                (int)((this.Width / 2) + ((this.Width / 4) * (Math.Sin(tick) + (0.3 * Math.Cos(tick * 2.5)))) - (163.0f * pratioi)),
-                (int)((this.Height / 2) + ((this.Height / 4) * (Math.Cos(tick) + (0.3 * Math.Sin(tick * 2.5)))) - (163.0f * pratioi))
+                (int)((this.Width / 2) + ((this.Width / 4) * (Math.Sin(tick) + (0.3 * Math.Cos(tick * 2.5)))) - (163.0f * loupeScale)),
+                (int)((this.Height / 2) + ((this.Height / 4) * (Math.Cos(tick) + (0.3 * Math.Sin(tick * 2.5)))) - (163.0f * loupeScale))
             );
             // Percent of the space left after the icon's own size, so 0..100 keeps the icon fully
             // inside. For example, 25% of (400 - 100) gives x = 75.
-            Point pComm = new Point(
-                (int)(pIcon.X * (this.Width - ((float)this.bmpIcon.Width * pratiocomm)) / 100.0),
-                (int)(pIcon.Y * (this.Height - ((float)this.bmpIcon.Height * pratiocomm)) / 100.0)
+            Point pIconLocation = new Point(
+                (int)(pIcon.X * (this.Width - (this.bmpIcon.Width * iconScale)) / 100.0),
+                (int)(pIcon.Y * (this.Height - (this.bmpIcon.Height * iconScale)) / 100.0)
             );
-            Rectangle rcomm = new Rectangle(pComm.X, pComm.Y, (int)((float)this.bmpIcon.Width * pratiocomm), (int)((float)this.bmpIcon.Height * pratiocomm));
+            Rectangle rIcon = new Rectangle(pIconLocation.X, pIconLocation.Y, (int)(this.bmpIcon.Width * iconScale), (int)(this.bmpIcon.Height * iconScale));
 
             Color bgColor;
             // Behind the cat the hue runs through the full circle once per second.
@@ -174,25 +174,24 @@ namespace CyneRex.PetiteMonitor
                 bgColor = Color.Black;
             }
 
-            GraphicsUtils.DrawColoredImage(g, this.bmpIcon, rcomm, bgColor);
+            GraphicsUtils.DrawColoredImage(g, this.bmpIcon, rIcon, bgColor);
 
-            Rectangle rloupe = new Rectangle(ploupe.X, ploupe.Y, (int)((float)this.bmpLoupe.Width * pratioi), (int)((float)this.bmpLoupe.Height * pratioi));
-            Point pl3 = new Point(
-                (int)(rloupe.X + (163.0f * pratioi)),
-                (int)(rloupe.Y + (163.0f * pratioi))
+            Rectangle rloupe = new Rectangle(ploupe.X, ploupe.Y, (int)(this.bmpLoupe.Width * loupeScale), (int)(this.bmpLoupe.Height * loupeScale));
+            Point pLens = new Point(
+                (int)(rloupe.X + (163.0f * loupeScale)),
+                (int)(rloupe.Y + (163.0f * loupeScale))
             );
-            int square = 150;
-            Point point = new Point((int)150, (int)150);
+            int lensRadius = 150;
             // The lens is a circle of radius 150 scaled pixels around the same path point as the
             // loupe.
-            Rectangle rl3 = new Rectangle((int)(pl3.X - (point.X * pratioi)), (int)(pl3.Y - (point.Y * pratioi)), (int)(2 * square*pratioi), (int)(2 * square*pratioi));
+            Rectangle rLens = new Rectangle((int)(pLens.X - (lensRadius * loupeScale)), (int)(pLens.Y - (lensRadius * loupeScale)), (int)(2 * lensRadius * loupeScale), (int)(2 * lensRadius * loupeScale));
 
             // The ellipse plus the whole client rectangle fill with the path's default alternate
             // rule. Only the area outside the circle turns white, so the icon drawn before shows
             // through the lens alone. The order must stay icon, mask, loupe, text.
             using (var p = new GraphicsPath())
             {
-                p.AddEllipse(rl3);
+                p.AddEllipse(rLens);
                 p.AddRectangle(new Rectangle(0, 0, this.Width, this.Height));
                 g.FillPath(Brushes.White, p);
             }
@@ -227,9 +226,9 @@ namespace CyneRex.PetiteMonitor
                             continue;
                         }
 
-                        Rectangle no = r;
-                        no.Offset(x, y);
-                        g.DrawString(msg, f, Brushes.White, no, sf);
+                        Rectangle shifted = r;
+                        shifted.Offset(x, y);
+                        g.DrawString(msg, f, Brushes.White, shifted, sf);
                     }
                 }
 
@@ -237,10 +236,10 @@ namespace CyneRex.PetiteMonitor
             }
 
             // check the icon visibility in the Loupe visual
-            Rectangle intersection = Rectangle.Intersect(rcomm, rl3);
+            Rectangle intersection = Rectangle.Intersect(rIcon, rLens);
             // This is the share of the icon inside the circle's bounding rectangle, not the circle
             // itself.
-            float relativeInVisibility = (float)(intersection.Width * intersection.Height) / (float)(rcomm.Width * rcomm.Height); // 0 - 1
+            float relativeInVisibility = (float)(intersection.Width * intersection.Height) / (rIcon.Width * rIcon.Height); // 0 - 1
             // The icon counts as found once more than half of it is under the lens. It is moved
             // only after it has fully left the lens.
             if (relativeInVisibility > 0.5f)
@@ -256,14 +255,14 @@ namespace CyneRex.PetiteMonitor
                     // Random spots are retried until one does not touch the lens rectangle at all,
                     // so the icon never reappears already found.
                     pIcon = GetRandomPoint();
-                    pComm = new Point(
-                        (int)(pIcon.X * (this.Width - ((float)this.bmpIcon.Width * pratiocomm)) / 100.0),
-                        (int)(pIcon.Y * (this.Height - ((float)this.bmpIcon.Height * pratiocomm)) / 100.0)
+                    pIconLocation = new Point(
+                        (int)(pIcon.X * (this.Width - (this.bmpIcon.Width * iconScale)) / 100.0),
+                        (int)(pIcon.Y * (this.Height - (this.bmpIcon.Height * iconScale)) / 100.0)
                     );
-                    rcomm = new Rectangle(pComm.X, pComm.Y, (int)((float)this.bmpIcon.Width * pratiocomm), (int)((float)this.bmpIcon.Height * pratiocomm));
+                    rIcon = new Rectangle(pIconLocation.X, pIconLocation.Y, (int)(this.bmpIcon.Width * iconScale), (int)(this.bmpIcon.Height * iconScale));
 
-                    intersection = Rectangle.Intersect(rcomm, rl3);
-                    relativeInVisibility = (float)(intersection.Width * intersection.Height) / (float)(rcomm.Width * rcomm.Height); // 0 - 1
+                    intersection = Rectangle.Intersect(rIcon, rLens);
+                    relativeInVisibility = (float)(intersection.Width * intersection.Height) / (rIcon.Width * rIcon.Height); // 0 - 1
                 } while (relativeInVisibility > 0);
 
                 this.countIconChanged++;
