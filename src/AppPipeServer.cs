@@ -184,12 +184,12 @@ public class AppPipeServer : IDisposable
 
             NotifySubscribers(command);
         }
-        catch(OperationCanceledException ex)
+        catch(OperationCanceledException)
         {
             // Recevied cancel signal from cts.
             return;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             // Any failure only drops this message, and the finally block still recycles the pipe.
             return;

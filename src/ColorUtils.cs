@@ -178,7 +178,7 @@ public class ColorUtils
             }
             else
             {
-                throw new ArgumentException($"Invalid GradationDescription, Points.Length < 2");
+                throw new ArgumentException("Invalid GradationDescription, Points.Length < 2");
             }
         }
         else if (gradDesc.GradationColorType == GradationColorTypes.HSV)
@@ -189,6 +189,6 @@ public class ColorUtils
         {
             return ColorFromNormalizedTemperature(t);
         }
-        throw new ArgumentException($"Invalid GradationDescription \"{gradDesc.GradationColorType.ToString()}\"");
+        throw new ArgumentException($"Invalid GradationDescription \"{gradDesc.GradationColorType}\"");
     }
 }

@@ -553,9 +553,7 @@ public partial class MainForm : Form
             // 再起動後に自動起動タスクを作成するよう指定する
             if (chgTask)
             {
-                bool delOption = true;
-                Program.SetRestartRequest(null, null, delOption,
-                    null);
+                Program.SetRestartRequest(null, null, true, null);
             }
             
             // メッセージにアプリ名を埋め込む
@@ -684,12 +682,7 @@ public partial class MainForm : Form
                 DeviceControlPanel? oldpanel = null;
                 foreach (var item in Controls)
                 {
-                    if (item is not Control ctrl)
-                    {
-                        continue;
-                    }
-
-                    if (ctrl is DeviceControlPanel control)
+                    if (item is DeviceControlPanel control)
                     {
                         oldpanel = control;
                     }
@@ -883,8 +876,7 @@ public partial class MainForm : Form
     // InvokeSettingChangedメソッドを呼ぶ
     private void Panel_SettingChanged(object? sender, EventArgs e)
     {
-        var panel = sender as DeviceControlPanel;
-        if (sender is not DeviceControlPanel)
+        if (sender is not DeviceControlPanel panel)
         {
             throw new InvalidOperationException("Invalid sender");
         }
@@ -946,8 +938,7 @@ public partial class MainForm : Form
     // デバイスの詳細設定ダイアログを表示
     private void DeviceDetail_Click(object? sender, EventArgs e)
     {
-        var node = sender as ToolStripMenuItem;
-        if (sender is not ToolStripMenuItem)
+        if (sender is not ToolStripMenuItem node)
         {
             throw new InvalidOperationException("Invalid sender at DeviceDetail_Click");
         }

@@ -108,7 +108,7 @@ namespace CyneRex.PetiteMonitor
             }
 
             // Check first run status.
-            var isFirstRun = (Globals.CommandLineOptions.ForceFirstRun);
+            var isFirstRun = Globals.CommandLineOptions.ForceFirstRun;
             // --force-first-run is inherited by the relaunch, so the elevated copy must ignore it
             // or setup would run twice.
             if (Globals.CommandLineOptions.IsElevatedProcess)
@@ -279,8 +279,7 @@ namespace CyneRex.PetiteMonitor
                 var r = new Regex(@" in [A-Z]:.+\\([^.]+?\.cs):");
                 foreach (var line in lines)
                 {
-                    string l = r.Replace(line, " in $1:");
-                    writer.WriteLine(l);
+                    writer.WriteLine(r.Replace(line, " in $1:"));
                 }
             }
             // Dispose errors are swallowed so Exit is still reached.

@@ -69,7 +69,7 @@ namespace CyneRex.PetiteMonitor.Core
             {
                 // Derived classes must produce exactly SettingClass, not a subclass, from both
                 // stored and default settings.
-                throw new InvalidOperationException($"Invalid setting class at loading settings for {Profile.ToString()}");
+                throw new InvalidOperationException($"Invalid setting class at loading settings for {Profile}");
             }
             // The worker and GetIndicatorProperty read only SettingsSnapshot, so it must exist
             // before the thread is created.
@@ -600,7 +600,7 @@ namespace CyneRex.PetiteMonitor.Core
                 return GetProductName(prof);
             }
             // The number is written with full-width digits. A null n gives the plain product name.
-            return string.Format(Resources.NicknameTemplate, GetProductName(prof), StringUtils.ConvertToFullWidth((n.ToString() ?? "0")));
+            return string.Format(Resources.NicknameTemplate, GetProductName(prof), StringUtils.ConvertToFullWidth(n.ToString()));
         }
 
 

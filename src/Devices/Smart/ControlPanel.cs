@@ -67,14 +67,12 @@ public partial class ControlPanel : DeviceControlPanel
   public override void Initialize(PetiteMonitorDevice owner)
   {
     base.Initialize(owner);
-    // Reads SettingLoaded before Settings is cast; the result is discarded.
-    _ = OwnerDevice!.SettingLoaded;
     if (Settings is not Setting settings)
       throw new InvalidCastException("Invalid settings type, expected Setting");
 
     // Three ColorLEDSettings are required, one for each editor; anything else fails here instead
     // of at draw time.
-    if (settings!.IndicatorSettings[0] is not ColorLEDSettings settings1)
+    if (settings.IndicatorSettings[0] is not ColorLEDSettings settings1)
       throw new InvalidCastException("Invalid settings type, expected ColorLEDSettings");
     if (settings.IndicatorSettings[1] is not ColorLEDSettings settings2)
       throw new InvalidCastException("Invalid settings type, expected ColorLEDSettings");
@@ -227,8 +225,6 @@ public partial class ControlPanel : DeviceControlPanel
       var y = centerOfFrame.Y + diffY;
       coords[i] = new PointF(x, y);
     }
-
-    var col = bmpDeviceImage.GetPixel((int)posLEDs[0].X, (int)posLEDs[0].Y);
 
     for (int i = 0; i < OwnerDevice.NumIndicators; i++)
     {

@@ -237,7 +237,7 @@ namespace CyneRex.PetiteMonitor.Devices.Smart
                         break;
                 }
             }
-            return ((color, lightness));
+            return (color, lightness);
         }
         public override object GetIndicatorPreview(int index, DateTime t, IndicatorDataTypes datatype, GenericProperty property)
         {
@@ -260,7 +260,7 @@ namespace CyneRex.PetiteMonitor.Devices.Smart
                 // analog nor digital and the colour stays black.
                 lightness = ((GenericLEDProperty)property).Lightness;
             }
-            return ((color, lightness));
+            return (color, lightness);
         }
 
         private static Color PreviewDigitalLED(DateTime t, DigitalColorLEDProperty property)
