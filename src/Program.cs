@@ -241,10 +241,13 @@ namespace CyneRex.PetiteMonitor
         private static bool Aborted = false;
         /// <summary>
         /// These flags are stripped before relaunching so one-off actions don't repeat in the new
-        /// copy. RestartProcess re-adds the ones the restart options call for. Matching here is
-        /// exact and case-sensitive.
+        /// copy. RestartProcess re-adds the ones the restart options call for. An argument is
+        /// matched in lower case, as ProcessCommandLineArgs reads it.
         /// </summary>
-        private static string[] NoInheritFlags = ["--elevated", "--register-startup", "--no-double-instance-check", "--unregister-startup", "-u", "--init", "-i", "--silent"];
+        private static string[] NoInheritFlags = [
+            SysConsts.CommandlineOptions.Elevated, SysConsts.CommandlineOptions.RegisterStartup, SysConsts.CommandlineOptions.NoDoubleInstanceCheck,
+            SysConsts.CommandlineOptions.UnregisterStartup, SysConsts.CommandlineOptions.UnregisterStartup_short,
+            SysConsts.CommandlineOptions.Init, SysConsts.CommandlineOptions.Init_short, SysConsts.CommandlineOptions.Silent];
 
         #region Handling general application error
         private static void OnCurrentDomainUnhandledException(object sender, UnhandledExceptionEventArgs e)
@@ -360,21 +363,21 @@ namespace CyneRex.PetiteMonitor
                 // The "runas" verb only takes effect because UseShellExecute is true. Declining
                 // the UAC prompt makes Process.Start throw, which lands in the catch below.
                 processStartInfo.Verb = "runas";
-                argsList.Add("--elevated");
+                argsList.Add(SysConsts.CommandlineOptions.Elevated);
             }
 
             if (RestartOptions.IsShowWindowRequired)
             {
-                argsList.Add("--show-window");
+                argsList.Add(SysConsts.CommandlineOptions.ShowWindow);
             }
 
             // Always added because the current process may still be running when the new one
             // checks.
-            argsList.Add("--no-double-instance-check");
+            argsList.Add(SysConsts.CommandlineOptions.NoDoubleInstanceCheck);
 
             if (RestartOptions.IsRegisterStartupRequired)
             {
-                argsList.Add("--register-startup");
+                argsList.Add(SysConsts.CommandlineOptions.RegisterStartup);
             }
 
             processStartInfo.Arguments = string.Join(" ", argsList);
@@ -616,51 +619,51 @@ namespace CyneRex.PetiteMonitor
             {
                 switch (arg.ToLower())
                 {
-                    case "--show-window":
+                    case SysConsts.CommandlineOptions.ShowWindow:
                         show = true;
                         break;
-                    case "--no-elevate":
+                    case SysConsts.CommandlineOptions.NoElevate:
                         noElevate = true;
                         break;
-                    case "--exit-when-closed":
+                    case SysConsts.CommandlineOptions.ExitWhenClosed:
                         exitWhenClosed = true;
                         break;
-                    case "--use-dummy-hwm":
+                    case SysConsts.CommandlineOptions.UseDummyHardwareMonitor:
                         useDummyHwm = true;
                         break;
-                    case "--force-first-run":
+                    case SysConsts.CommandlineOptions.ForceFirstRun:
                         forceFirstRun = true;
                         break;
-                    case "--no-startup":
+                    case SysConsts.CommandlineOptions.NoStartupTask:
                         noStartup = true;
                         break;
-                    case "--register-startup":
+                    case SysConsts.CommandlineOptions.RegisterStartup:
                         registerStartup = true;
                         break;
-                    case "--elevated":
+                    case SysConsts.CommandlineOptions.Elevated:
                         elevated = true;
                         break;
-                    case "--no-double-instance-check":
+                    case SysConsts.CommandlineOptions.NoDoubleInstanceCheck:
                         noDoubleInstanceCheck = true;
                         break;
-                    case "--unregister-startup":
-                    case "-u":
+                    case SysConsts.CommandlineOptions.UnregisterStartup:
+                    case SysConsts.CommandlineOptions.UnregisterStartup_short:
                         unregisterStartup = true;
                         break;
-                    case "-i":
-                    case "--init":
+                    case SysConsts.CommandlineOptions.Init_short:
+                    case SysConsts.CommandlineOptions.Init:
                         init = true;
                         break;
-                    case "--silent":
+                    case SysConsts.CommandlineOptions.Silent:
                         silentMode = true;
                         break;
-                    case "--uninstall":
+                    case SysConsts.CommandlineOptions.Uninstall:
                         uninstall = true;
                         break;
-                    case "--no-exception-handling":
+                    case SysConsts.CommandlineOptions.NoExceptionHandling:
                         noExceptionHandling = true;
                         break;
-                    case "--test":
+                    case SysConsts.CommandlineOptions.TestMode:
                         test = true;
                         break;
                     default:
