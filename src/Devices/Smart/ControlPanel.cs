@@ -234,29 +234,29 @@ public partial class ControlPanel : DeviceControlPanel
       float dimension = 200 * scale;
 
       var now = DateTime.Now;
-      if (OwnerDevice.GetIndicatorPreview(i, now, prop.datatype, prop.property) is not (Color col2, float stage))
+      if (OwnerDevice.GetIndicatorPreview(i, now, prop.datatype, prop.property) is not (Color color, float stage))
         throw new InvalidCastException("Invalid preview data type, expected (Color, float)");
       // Scales the preview colour by stage so the base colour is dimmed to the current brightness
       // of the light.
-      col2 = Color.FromArgb((int)(col2.R * stage), (int)(col2.G * stage), (int)(col2.B * stage));
-      byte maxVal = Math.Max(Math.Max(col2.R, col2.G), col2.B);
+      color = Color.FromArgb((int)(color.R * stage), (int)(color.G * stage), (int)(color.B * stage));
+      byte maxVal = Math.Max(Math.Max(color.R, color.G), color.B);
       float shade = (float)maxVal / 0xff;
       // Renormalises so the brightest channel is 255, keeping only the hue for the glow tint;
       // brightness is carried separately by shade. Example: (100, 50, 0) gives shade 100/255 and
       // becomes (255, 127, 0). A fully black colour falls back to white.
       if (maxVal > 0)
-        col2 = Color.FromArgb((int)(col2.R / shade), (int)(col2.G / shade), (int)(col2.B / shade));
+        color = Color.FromArgb((int)(color.R / shade), (int)(color.G / shade), (int)(color.B / shade));
       else
-        col2 = Color.FromArgb(0xff, 0xff, 0xff);
+        color = Color.FromArgb(0xff, 0xff, 0xff);
 
-      float colRatio = (float)col2.R / 0xff;
-      float colRatio2 = (float)col2.G / 0xff;
-      float colRatio3 = (float)col2.B / 0xff;
+      float ratioR = (float)color.R / 0xff;
+      float ratioG = (float)color.G / 0xff;
+      float ratioB = (float)color.B / 0xff;
 
       var colorMatrix = new ColorMatrix();
-      colorMatrix.Matrix00 = colRatio;
-      colorMatrix.Matrix11 = colRatio2;
-      colorMatrix.Matrix22 = colRatio3;
+      colorMatrix.Matrix00 = ratioR;
+      colorMatrix.Matrix11 = ratioG;
+      colorMatrix.Matrix22 = ratioB;
       // Glow alpha follows brightness on a 0.8 power curve, boosted by 1.5; at full brightness the
       // glow's alpha is multiplied by 1.5.
       colorMatrix.Matrix33 = (float)Math.Pow(shade, 0.8) * 1.5f;
