@@ -674,7 +674,7 @@ public partial class MainForm : Form
             // スコアバー/設定TOOLを表示するにはタブ表示にする
             // プチモニのみ表示されている状態からスコアバー/設定TOOLのパネルが追加されたとき
             // プチモニをタブページに貼ってからスコアバーをタブページに貼る
-            TabPage? viaTab = null;
+            TabPage? tabPage = null;
             // When a second panel arrives, the panel already on the form is first moved into its
             // own tab. With one panel only, it is a direct child of the form.
             if (PageCount == 1)
@@ -694,13 +694,13 @@ public partial class MainForm : Form
                     AddControlPanelAsTabPage(oldpanel);
                 }
             }
-            viaTab = AddControlPanelAsTabPage(panel);
+            tabPage = AddControlPanelAsTabPage(panel);
             tabControl1.Visible = true;
             PageCount++;
 
             if (PageCount > 1)
             {
-                tabControl1.SelectedTab = viaTab;
+                tabControl1.SelectedTab = tabPage;
             }
         }
     }
@@ -756,23 +756,23 @@ public partial class MainForm : Form
         }
         else
         {
-            var viaTab = tabControl1.TabPages
+            var tabPage = tabControl1.TabPages
                 .Cast<TabPage>()
                 .FirstOrDefault(tp => ((DeviceControlPanel)tp.Controls[0]).OwnerDevice?.USB_path == path);
 
-            if (viaTab is not null)
+            if (tabPage is not null)
             {
-                var ctrl = (DeviceControlPanel)viaTab.Controls[0];
+                var ctrl = (DeviceControlPanel)tabPage.Controls[0];
                 if (ctrl is null)
                 {
                     throw new InvalidOperationException("Invalid control panel at RemoveControlPanel");
                 }
 
-                viaTab.Controls.Remove(ctrl);
+                tabPage.Controls.Remove(ctrl);
                 ctrl.Dispose();
 
-                tabControl1.TabPages.Remove(viaTab);
-                viaTab.Dispose();
+                tabControl1.TabPages.Remove(tabPage);
+                tabPage.Dispose();
                 PageCount--;
             }
 
